@@ -1,10 +1,6 @@
 using PptExtract;
 using Xunit;
 
-// Under Mono, opening the display for DpiX while another test class runs beside it can fail now
-// and then, so the classes run one after another.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Tests
 {
     public class ExtractOperTests
