@@ -42,17 +42,7 @@ namespace Itenso.Rtf.Support
             {
                 logger.Log("document: " + rtfGroup.Rtf);
             }
-            return new RtfDocument(rtfGroup.Rtf);
-        }
-
-        private class RtfDocument : IRtfDocument
-        {
-            public RtfDocument(string rtf)
-            {
-                Rtf = rtf;
-            }
-
-            public string Rtf { get; }
+            return new RtfText(rtfGroup.Rtf);
         }
     }
 }

@@ -55,7 +55,7 @@ namespace Itenso.Rtf.Parser
                     {
                         throw new InvalidDataException("content after the root group");
                     }
-                    structureBuilder.StructureRoot = new RtfGroup(text.Substring(0, i + 1));
+                    structureBuilder.StructureRoot = new RtfText(text.Substring(0, i + 1));
                     return;
                 }
             }
@@ -63,15 +63,5 @@ namespace Itenso.Rtf.Parser
         }
 
         private readonly RtfParserListenerStructureBuilder structureBuilder;
-    }
-
-    internal class RtfGroup : IRtfGroup
-    {
-        public RtfGroup(string rtf)
-        {
-            Rtf = rtf;
-        }
-
-        public string Rtf { get; }
     }
 }

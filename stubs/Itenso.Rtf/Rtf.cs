@@ -16,4 +16,15 @@ namespace Itenso.Rtf
     public interface IRtfVisualImageAdapter
     {
     }
+
+    // A root group, or the document made from it: both are held as their RTF text.
+    internal class RtfText : IRtfGroup, IRtfDocument
+    {
+        public RtfText(string rtf)
+        {
+            Rtf = rtf;
+        }
+
+        public string Rtf { get; }
+    }
 }
