@@ -56,10 +56,8 @@ namespace PptExtract
         }
         private int SavePptAsPptx(string pptPath, string pptxPath)
         {
-            // This CLSID creates the PowerPoint application through COM. Each call starts or
-            // attaches to an instance that must be quit afterwards.
-            Microsoft.Office.Interop.PowerPoint._Application _pptApp = (Microsoft.Office.Interop.PowerPoint.Application)Activator.CreateInstance(System.Runtime.InteropServices.Marshal.GetTypeFromCLSID(new Guid("91493441-5A91-11CF-8700-00AA0060263B")));
-
+            // PowerPoint runs as a single instance, so the conversion uses the one that Open
+            // started and leaves it running for Open to go on with.
             if (_pptApp == null)
             {
                 log.Error("Can't call PowerPoint COM module when convert ppt to pptx");
@@ -73,7 +71,6 @@ namespace PptExtract
             catch (COMException e)
             {
                 log.Error("Can't open ppt: " + pptPath + " err: " + e.ToString());
-                _pptApp.Quit();
                 return -2;
             }
 
@@ -81,11 +78,10 @@ namespace PptExtract
             {
                 File.Delete(pptxPath);
             }
-            // The copy is saved as Open XML. Close and Quit follow whether or not the save
-            // succeeded. Any exception from the save is not caught here.
+            // The copy is saved as Open XML. Close follows whether or not the save succeeded.
+            // Any exception from the save is not caught here.
             presentation.SaveCopyAs(pptxPath, Microsoft.Office.Interop.PowerPoint.PpSaveAsFileType.ppSaveAsOpenXMLPresentation, MsoTriState.msoTriStateMixed);
             presentation.Close();
-            _pptApp.Quit();
             // The return code is decided only by whether the target file exists. Codes: -1 no COM,
             // -2 open failed, -3 no output.
             if (!File.Exists(pptxPath))
@@ -389,6 +385,7 @@ namespace PptExtract
                     {
                         log.Info("Low PowerPoint version, we can't support it");
                         _pptApp.Quit();
+                        _pptApp = null;
                         return -2;
                     }
             }
@@ -452,6 +449,7 @@ namespace PptExtract
             {
                 log.Error("Can't open ppt: " + _pptxPath + " err: " + e.ToString());
                 _pptApp.Quit();
+                _pptApp = null;
                 return -3;
             }
             _slides = _presentation.Slides;
