@@ -795,8 +795,12 @@ namespace PptExtract
                     Slide slide = _slides[slideNo];
                     // Deleting every shape leaves only the background for the export below. This
                     // changes the open copy in the temp folder, not the caller's file, so the
-                    // shape list for this slide must already be complete at this point.
-                    slide.Shapes.Range(System.Reflection.Missing.Value).Delete();
+                    // shape list for this slide must already be complete at this point. A slide
+                    // with no shapes has nothing to delete.
+                    if (slide.Shapes.Count > 0)
+                    {
+                        slide.Shapes.Range(System.Reflection.Missing.Value).Delete();
+                    }
 
                     string bkGoundPicPath = dstDir + "\\" + slideNo + "_bkGround.png";
                     // The background image has the same pixel size as Info's width and height.

@@ -75,6 +75,7 @@ namespace Microsoft.Office.Interop.PowerPoint
 
     public interface Shapes : IEnumerable
     {
+        int Count { get; }
         ShapeRange Range(object Index);
     }
 
