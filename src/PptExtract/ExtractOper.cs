@@ -618,7 +618,7 @@ namespace PptExtract
                             {
                                 // ToFileNamePart replaces only characters that are invalid in file
                                 // names. A name like "a:b" becomes "a_b".
-                                string imgPath = dstDir + "\\" + slideNo + "_" + ToFileNamePart(shp.Name) + ".png";
+                                string imgPath = dstDir + "\\" + slideNo + "_" + shp.ZOrderPosition + "_" + ToFileNamePart(shp.Name) + ".png";
                                 object[] oParams = new object[5];
                                 oParams[0] = imgPath;
                                 oParams[1] = PpShapeFormat.ppShapeFormatPNG;
@@ -631,9 +631,9 @@ namespace PptExtract
 
                                 // Export is called through late binding with a PNG format and the
                                 // whole slide size in pixels. Export is not called directly on the
-                                // interop type here. The file name is built from the slide number
-                                // and the shape name. Two shapes with the same name overwrite each
-                                // other's image.
+                                // interop type here. The file name is built from the slide number,
+                                // the shape's z-order position, which no other shape on the slide
+                                // shares, and the shape name.
                                 shp.GetType().InvokeMember("Export", BindingFlags.InvokeMethod, null, shp, oParams);
 
                                 JObject item = new JObject(new JProperty("path", imgPath));
