@@ -242,7 +242,7 @@ namespace PptExtract
         }
 
         /// <summary>
-        /// Returns null on any failure. The file logger is disposed only on that failure path.
+        /// Returns null on any failure. The file logger is disposed on every path.
         /// </summary>
         private IRtfDocument InterpretRtf(IRtfGroup rtfStructure, IRtfVisualImageAdapter imageAdapter)
         {
@@ -276,12 +276,15 @@ namespace PptExtract
             }
             catch (Exception exc)
             {
+                log.Error("error while interpreting rtf: " + exc.Message);
+                return null;
+            }
+            finally
+            {
                 if (fileLogger != null)
                 {
                     fileLogger.Dispose();
                 }
-                log.Error("error while interpreting rtf: " + exc.Message);
-                return null;
             }
         }
 
