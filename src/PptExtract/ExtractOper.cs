@@ -835,7 +835,9 @@ namespace PptExtract
             if (_presentation != null)
             {
                 _presentation.Close();
+                _presentation = null;
             }
+            _openFlag = false;
 
             if (_pptApp != null)
             {
