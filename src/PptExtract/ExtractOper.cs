@@ -292,7 +292,7 @@ namespace PptExtract
         /// Copies the RTF-to-HTML options from the program settings. Returns null if conversion
         /// throws.
         /// </summary>
-        private string ConvertHmtl(IRtfDocument rtfDocument, IRtfVisualImageAdapter imageAdapter)
+        private string ConvertHtml(IRtfDocument rtfDocument, IRtfVisualImageAdapter imageAdapter)
         {
             try
             {
@@ -353,7 +353,7 @@ namespace PptExtract
             {
                 return null;
             }
-            string html = ConvertHmtl(rtfDocument, imageAdapter);
+            string html = ConvertHtml(rtfDocument, imageAdapter);
 
             return html;
         }
@@ -805,14 +805,14 @@ namespace PptExtract
                         slide.Shapes.Range(System.Reflection.Missing.Value).Delete();
                     }
 
-                    string bkGoundPicPath = dstDir + "\\" + slideNo + "_bkGround.png";
+                    string bkGroundPicPath = dstDir + "\\" + slideNo + "_bkGround.png";
                     // The background image has the same pixel size as Info's width and height.
-                    slide.Export(bkGoundPicPath, "png", _slideWidth, _slideHeight);
+                    slide.Export(bkGroundPicPath, "png", _slideWidth, _slideHeight);
 
                     JObject ret = new JObject(
                         new JProperty("code", 0),
                         new JProperty("shapes", shapes),
-                        new JProperty("bkGround", bkGoundPicPath));
+                        new JProperty("bkGround", bkGroundPicPath));
 
                     String strOut = ret.ToString();
 
