@@ -31,14 +31,14 @@ namespace ComUtils
                 string bstrName = "";
                 string strDocString;
                 string strHelpFile;
-                int x;
+                int dwHelpContext;
                 try
                 {
                     // Member id -1 asks for the documentation of the type itself rather than one
                     // of its members, so the name returned is the type name.
                     pTypeInfo.GetDocumentation(-1, out bstrName,
                         out strDocString,
-                        out x,
+                        out dwHelpContext,
                         out strHelpFile);
                 }
                 catch (Exception)
