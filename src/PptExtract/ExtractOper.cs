@@ -325,9 +325,7 @@ namespace PptExtract
                 htmlSettings.SpecialCharsRepresentation = settings.SpecialCharsRepresentation;
 
                 RtfHtmlConverter htmlConverter = new RtfHtmlConverter(rtfDocument, htmlSettings);
-                string sResult;
-                sResult = htmlConverter.Convert();
-                return sResult;
+                return htmlConverter.Convert();
             }
             catch (Exception exc)
             {
@@ -353,9 +351,7 @@ namespace PptExtract
             {
                 return null;
             }
-            string html = ConvertHtml(rtfDocument, imageAdapter);
-
-            return html;
+            return ConvertHtml(rtfDocument, imageAdapter);
         }
 
         public int Open(string filePath)
@@ -463,8 +459,8 @@ namespace PptExtract
             PageSetup pageSetup = _presentation.PageSetup;
             // Slide size in points is turned into screen pixels. For example, 720 pt at 96 DPI
             // gives 720 / 72 * 96 = 960 px. The cast truncates.
-            _slideWidth = (int)((float)pageSetup.SlideWidth / 72 * DpiX());
-            _slideHeight = (int)((float)pageSetup.SlideHeight / 72 * DpiY());
+            _slideWidth = (int)(pageSetup.SlideWidth / 72 * DpiX());
+            _slideHeight = (int)(pageSetup.SlideHeight / 72 * DpiY());
 
             // A second copy with a .zip name is what GetFileFromZip reads. If it cannot be made,
             // the path is left empty, which turns zip lookups off.
@@ -517,7 +513,6 @@ namespace PptExtract
             obj.Add("height", _slideHeight);
 
             string strOut = obj.ToString(Formatting.None);
-            obj = null;
 
             log.Info("Info: " + strOut);
 
