@@ -507,7 +507,7 @@ namespace PptExtract
                 log.Warn("Can't alloc JObject");
                 return "{\"code\":" + (int)ErrorCode.ERR_MEMORY + "}";
             }
-            obj.Add("code", 0);
+            obj.Add("code", (int)ErrorCode.SUCCESS);
             obj.Add("count", _slides.Count);
             obj.Add("width", _slideWidth);
             obj.Add("height", _slideHeight);
@@ -805,7 +805,7 @@ namespace PptExtract
                     slide.Export(bkGroundPicPath, "png", _slideWidth, _slideHeight);
 
                     JObject ret = new JObject(
-                        new JProperty("code", 0),
+                        new JProperty("code", (int)ErrorCode.SUCCESS),
                         new JProperty("shapes", shapes),
                         new JProperty("bkGround", bkGroundPicPath));
 
